@@ -231,11 +231,10 @@ public static class Game
 	{
 		GameObject target = aim == null ? null : GameObject.Find(aim);
 		string[] ground = aim == null ? new string[0] : aim.Split(' ');
-		Vector3 point = target != null ? target.transform.position + Vector3.up
-			: ground.Length == 2 ? new Vector3(Number(ground[0]), 0, Number(ground[1])) : Vector3.zero;
 		GameObject cam = GameObject.Find("Main Camera");
-		if (aim != null && cam != null)
+		if (cam != null && (target != null || ground.Length == 2))
 		{
+			Vector3 point = target != null ? target.transform.position + Vector3.up : new Vector3(Number(ground[0]), 0, Number(ground[1]));
 			Input.mousePosition = cam.GetComponent<Camera>().WorldToScreenPoint(point);
 		}
 		Engine.Frame();

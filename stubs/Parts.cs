@@ -185,7 +185,7 @@ namespace UnityEngine
 
 		public bool SetDestination(Vector3 target)
 		{
-			destination = target;
+			destination = new Vector3(target.x, transform.position.y, target.z);
 			hasDestination = true;
 			return true;
 		}
@@ -198,7 +198,7 @@ namespace UnityEngine
 			if (move > 0)
 			{
 				transform.position += way.normalized * move;
-				transform.rotation = Quaternion.LookRotation(new Vector3(way.x, 0, way.z));
+				transform.rotation = Quaternion.LookRotation(way);
 			}
 		}
 	}
