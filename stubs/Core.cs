@@ -272,11 +272,6 @@ namespace UnityEngine
 			get { return rotation * new Vector3(0, 0, 1); }
 		}
 
-		public int childCount
-		{
-			get { return children.Count; }
-		}
-
 		public Transform GetChild(int index)
 		{
 			return children[index];

@@ -19,7 +19,7 @@ namespace UnityEngine
 		internal static int activeScene = -1;
 		internal static int sceneToLoad = -1;
 		static HashSet<Tuple<Collider, Collider>> touching = new HashSet<Tuple<Collider, Collider>>();
-		internal static Dictionary<string, string> shown = new Dictionary<string, string>();
+		static Dictionary<string, string> shown = new Dictionary<string, string>();
 		internal static Dictionary<string, string> drawn = new Dictionary<string, string>();
 		internal static MonoBehaviour drawing;
 

@@ -169,9 +169,14 @@ namespace UnityEngine
 	{
 		public float speed = 3.5f;
 		public float angularSpeed = 120;
-		public Vector3 velocity;
+		Vector3 moved;
 		bool hasDestination;
 		Vector3 destination;
+
+		public Vector3 velocity
+		{
+			get { return enabled ? moved : Vector3.zero; }
+		}
 
 		public Vector3 pathEndPosition
 		{
@@ -194,7 +199,7 @@ namespace UnityEngine
 		{
 			Vector3 way = pathEndPosition - transform.position;
 			float move = Math.Min(speed * Time.deltaTime, way.magnitude);
-			velocity = Time.deltaTime > 0 ? way.normalized * move / Time.deltaTime : Vector3.zero;
+			moved = Time.deltaTime > 0 ? way.normalized * move / Time.deltaTime : Vector3.zero;
 			if (move > 0)
 			{
 				transform.position += way.normalized * move;
@@ -235,7 +240,6 @@ namespace UnityEngine
 
 	public enum TextAnchor
 	{
-		UpperLeft,
 		MiddleCenter
 	}
 

@@ -73,6 +73,7 @@ public class JobTests
 		Play.Level();
 		Play.Do("press select Hider", "point -2 8", "wait 0.2");
 		Assert.NotEmpty(GameObject.Find("Hider").GetComponent<LineRenderer>().points);
+		Assert.NotNull(GameObject.Find("Cursor(Clone)"));
 		Assert.Equal(0, GameObject.Find("Hider").transform.position.z);
 		Play.Do("click", "wait 0.5");
 		Assert.True(Play.Heard("sound move"));
@@ -133,6 +134,7 @@ public class JobTests
 	{
 		Play.Level();
 		Play.Put("Shooter", 0.4f, 11);
+		Play.Put("Hider", 4, 13);
 		Play.Do("press select Shooter", "point Barrel", "click", "wait 1.6");
 		GameObject barrel = GameObject.Find("Barrel");
 		Assert.True(Play.Heard("sound explosion"));
@@ -141,7 +143,8 @@ public class JobTests
 		Assert.Equal(30, barrel.transform.Find("Explosion").GetComponent<ParticleSystem>().emitted);
 		Assert.Equal("GuardDown", GameObject.Find("Sentry").tag);
 		Assert.Equal("Guard", GameObject.Find("Patrol").tag);
-		Assert.Equal(1, Time.timeScale);
+		Assert.Equal("Death", GameObject.Find("Hider/Male01").GetComponent<Animation>().current);
+		Assert.Equal("Idle2", GameObject.Find("Shooter/Male01").GetComponent<Animation>().current);
 	}
 
 	[Fact]

@@ -149,6 +149,15 @@ public class RuleTests
 	}
 
 	[Fact]
+	public void OnlyListedPlayersCanBeSelected()
+	{
+		Play.Level();
+		Engine.objects.Find(g => g.name == "Prisoner").SetActive(true);
+		Play.Do("point Prisoner", "click");
+		Assert.False(Play.Heard("sound select"));
+	}
+
+	[Fact]
 	public void CameraFollowsXOnlyWithoutConstraintX()
 	{
 		Play.Level();
