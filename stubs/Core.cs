@@ -38,7 +38,7 @@ namespace UnityEngine
 		{
 			if (obj != null)
 			{
-				Engine.toDestroy.Add(obj is Component ? ((Component)obj).gameObject : (GameObject)obj);
+				Engine.toDestroy.Add((GameObject)obj);
 			}
 		}
 
@@ -174,6 +174,11 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() where T : class
 		{
 			return gameObject.GetComponentInChildren<T>();
+		}
+
+		internal Component Clone()
+		{
+			return (Component)MemberwiseClone();
 		}
 
 		internal virtual void Tick()

@@ -84,7 +84,7 @@ namespace UnityEngine
 			copy.transform.localRotation = original.transform.localRotation;
 			foreach (Component c in original.components.Where(c => !(c is Transform)))
 			{
-				Component clone = (Component)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, null);
+				Component clone = c.Clone();
 				clone.gameObject = copy;
 				copy.components.Add(clone);
 			}
