@@ -142,7 +142,7 @@ public class ControlManager : MonoBehaviour
 						RaycastHit hit0;
 						// A line-of-sight ray from chest height must hit the clicked object first;
 						// otherwise the blocked sound plays.
-						if (Physics.Raycast (selected.position + Vector3.up, hit.transform.position - selected.position + Vector3.up, out hit0) && hit0.transform == hit.transform)
+						if (Physics.Raycast (selected.position + Vector3.up, hit.transform.position - selected.position, out hit0) && hit0.transform == hit.transform)
 						{
 							// A type 2 character cannot take the look of a standing guard whose
 							// material starts with "male02b", but it can once that guard is down.

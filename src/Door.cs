@@ -47,8 +47,7 @@ public class Door : MonoBehaviour
 
 			if (targetMat != null && other.tag == "Player") 
 			{
-				// Substring throws if the worn material name is shorter than targetMat's name.
-				if (other.transform.Find ("Male01").GetComponentInChildren<Renderer> ().material.name.Substring (0, targetMat.name.Length) != targetMat.name) 
+				if (!other.transform.Find ("Male01").GetComponentInChildren<Renderer> ().material.name.StartsWith (targetMat.name, System.StringComparison.Ordinal)) 
 				{
 					return;
 				}
@@ -86,7 +85,7 @@ public class Door : MonoBehaviour
 
 				if (targetMat != null && other.tag == "Player") 
 				{
-					if (other.transform.Find ("Male01").GetComponentInChildren<Renderer> ().material.name.Substring (0, targetMat.name.Length) != targetMat.name) 
+					if (!other.transform.Find ("Male01").GetComponentInChildren<Renderer> ().material.name.StartsWith (targetMat.name, System.StringComparison.Ordinal)) 
 					{
 						return;
 					}

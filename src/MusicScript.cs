@@ -8,6 +8,11 @@ public class MusicScript : MonoBehaviour
     void Awake()
     {
         // Keeps the music object alive across scene loads so the track does not restart.
+        if (dontDestroy && FindObjectsOfType<MusicScript>().Length > 1)
+        {
+            Destroy(gameObject);
+            return;
+        }
         if (dontDestroy)
             DontDestroyOnLoad(this.gameObject);
         source.Play();

@@ -47,7 +47,7 @@ public class SetEnabled : MonoBehaviour
 
             // Material names are compared by prefix, so instance names with suffixes still match
             // targetMat.
-            if (targetMat != null && other.tag == "Player" && other.transform.Find("Male01").GetComponentInChildren<Renderer>().material.name.Substring(0, targetMat.name.Length) != targetMat.name)
+            if (targetMat != null && other.tag == "Player" && !other.transform.Find("Male01").GetComponentInChildren<Renderer>().material.name.StartsWith(targetMat.name, System.StringComparison.Ordinal))
             {
                 return;
             }
@@ -78,7 +78,7 @@ public class SetEnabled : MonoBehaviour
                 }
             }
 
-            if (messages.Length > 0 && !set)
+            if (messages.Length > 0)
             {
                 // Handle cutscene events
                 StartCoroutine(Cutscene(messages, secString, 1));

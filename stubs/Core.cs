@@ -49,7 +49,12 @@ namespace UnityEngine
 
 		public static T FindObjectOfType<T>() where T : Component
 		{
-			return Engine.Active().SelectMany(g => g.components).OfType<T>().FirstOrDefault();
+			return FindObjectsOfType<T>().FirstOrDefault();
+		}
+
+		public static T[] FindObjectsOfType<T>() where T : Component
+		{
+			return Engine.Active().SelectMany(g => g.components).OfType<T>().ToArray();
 		}
 	}
 

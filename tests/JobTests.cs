@@ -89,6 +89,9 @@ public class JobTests
 	public void PropDisguiseTakenAndDroppedByAMove()
 	{
 		Play.Level();
+		BoxCollider low = GameObject.Find("Crate").GetComponent<BoxCollider>();
+		low.size = new Vector3(1, 1.2f, 1);
+		low.center = new Vector3(0, 0.6f, 0);
 		Play.Do("press select Hider", "point Crate", "click");
 		Assert.True(Play.Heard("sound shapeshift"));
 		Assert.False(GameObject.Find("Hider").transform.Find("Male01/H_Male").gameObject.activeSelf);
@@ -197,10 +200,13 @@ public class JobTests
 	public void TriggersSwitchObjectsAddPlayersAndShowDialogue()
 	{
 		Play.Level();
+		GameObject.Find("Cell").GetComponent<SetEnabled>().messages = new[] { "1Thanks." };
 		Play.Put("Mimic", 8, 3);
 		Play.Do("wait 1.1");
 		GameObject prisoner = GameObject.Find("Prisoner");
 		Assert.Contains(prisoner, GameObject.Find("Main Camera").GetComponent<ControlManager>().allPlayers);
+		Play.Do("wait 5");
+		Assert.Equal("Thanks.", GameObject.Find("Canvas/Panel/1_Dialouge").GetComponent<Text>().text);
 		Play.Put("Hider", -2, 5);
 		Play.Do("wait 3.1");
 		Assert.Equal("Guards patrol ahead.", GameObject.Find("Canvas/Panel/0_Dialouge").GetComponent<Text>().text);
