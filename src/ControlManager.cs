@@ -21,11 +21,11 @@ public class ControlManager : MonoBehaviour
 	Transform selected;
 	Transform hovered;
 	Transform prop;
-	Material guard;
+	Material originalMat;
 	public GameObject propObj;
 	public GameObject cursor;
 	public Transform marker;
-	GameObject cursorTransform;
+	GameObject cursorObj;
 	public bool control = true;
 	public bool clickOnlyList;
 	bool mouseDown;
@@ -35,8 +35,8 @@ public class ControlManager : MonoBehaviour
 		source = GetComponent<AudioSource> ();
 		if (control) 
 		{
-			cursorTransform = Instantiate (cursor, Vector3.zero, Quaternion.identity) as GameObject;
-			cursorTransform.SetActive(false);
+			cursorObj = Instantiate (cursor, Vector3.zero, Quaternion.identity) as GameObject;
+			cursorObj.SetActive(false);
 
 			// Lists left empty in the scene fall back to the single object tagged "Player"; the
 			// camera follow reads allPlayers[0], so it must never be empty.
@@ -78,13 +78,13 @@ public class ControlManager : MonoBehaviour
 		{
 			// With nothing selected the camera aims at the midpoint of the first and last listed
 			// players, staying 6 units behind on z.
-			Vector3 useVec0 = Vector3.Lerp(allPlayers[0].transform.position, allPlayers[allPlayers.Count - 1].transform.position, 0.5f);
+			Vector3 midpoint = Vector3.Lerp(allPlayers[0].transform.position, allPlayers[allPlayers.Count - 1].transform.position, 0.5f);
 			if (constraintX)
 			{
-				useVec0.x = 0;
+				midpoint.x = 0;
 			}
 			transform.position = Vector3.Lerp (transform.position, 
-				new Vector3 (useVec0.x, transform.position.y, useVec0.z - 6), Time.deltaTime);
+				new Vector3 (midpoint.x, transform.position.y, midpoint.z - 6), Time.deltaTime);
 		}
 
 		if (control) 
@@ -103,7 +103,7 @@ public class ControlManager : MonoBehaviour
 					}
 					selected.GetComponent<CharacterMovement> ().target = marker;
 					selected.GetComponent<CharacterMovement> ().canMove = true;
-					cursorTransform.SetActive (false);
+					cursorObj.SetActive (false);
 					marker.position = hit.point;
 					marker.gameObject.SetActive (true);
 					// When the H_Male body is hidden a type 1 character is disguised as a prop,
@@ -139,10 +139,10 @@ public class ControlManager : MonoBehaviour
 						|| (hitDist < cm.maxDist
 						&& hit.transform.tag.Substring (0, 4) == "Guar" && cm.type == 2))
 					{
-						RaycastHit hit0;
+						RaycastHit sightHit;
 						// A line-of-sight ray from chest height must hit the clicked object first;
 						// otherwise the blocked sound plays.
-						if (Physics.Raycast (selected.position + Vector3.up, hit.transform.position - selected.position, out hit0) && hit0.transform == hit.transform)
+						if (Physics.Raycast (selected.position + Vector3.up, hit.transform.position - selected.position, out sightHit) && sightHit.transform == hit.transform)
 						{
 							// A type 2 character cannot take the look of a standing guard whose
 							// material starts with "male02b", but it can once that guard is down.
@@ -160,8 +160,8 @@ public class ControlManager : MonoBehaviour
 					else if (hitDist < cm.maxDist
 						&& hit.transform.tag == "Guard" && cm.type == 3)
 					{
-						RaycastHit hit0;
-						if (Physics.Raycast (selected.position + Vector3.up, hit.transform.position - selected.position, out hit0) && hit0.transform == hit.transform)
+						RaycastHit sightHit;
+						if (Physics.Raycast (selected.position + Vector3.up, hit.transform.position - selected.position, out sightHit) && sightHit.transform == hit.transform)
 						{
 							ShootGuard (hit.transform, selected);
 						} 
@@ -178,20 +178,20 @@ public class ControlManager : MonoBehaviour
 				if (selected != null) 
 				{
 					CharacterMovement cm = selected.GetComponent<CharacterMovement> ();
-					cursorTransform.SetActive (true);
+					cursorObj.SetActive (true);
 					
 					if (hit.transform.tag == "Player" || hit.transform.tag == "Guard" || hit.transform.tag == "GuardDown") 
 					{
-						cursorTransform.SetActive (false);
+						cursorObj.SetActive (false);
 					}
 
 					if (hit.transform.tag == "Prop" && cm.type == 1) 
 					{
-						cursorTransform.SetActive (false);
+						cursorObj.SetActive (false);
 					}
 					else if (selected.tag == "Player" && cm.target == null)
 					{
-						cm.target = cursorTransform.transform;
+						cm.target = cursorObj.transform;
 						cm.canMove = false;
 					}
 					
@@ -230,7 +230,7 @@ public class ControlManager : MonoBehaviour
 						HoverColor(false, hit.transform, new Color(0, 0.6f, 0, 1f));
 					}
 					
-					cursorTransform.transform.position = hit.point;
+					cursorObj.transform.position = hit.point;
 				} 
 				else 
 				{
@@ -246,12 +246,12 @@ public class ControlManager : MonoBehaviour
 					{
 						HoverColor(false, hit.transform, new Color(0, 0, 0.7f, 1f));
 					}
-					cursorTransform.SetActive (false);
+					cursorObj.SetActive (false);
 				}
 			} 
 			else 
 			{	
-				cursorTransform.SetActive (false);
+				cursorObj.SetActive (false);
 			}
 			
 			// An axis value of -1 (negative button) deselects.
@@ -300,13 +300,13 @@ public class ControlManager : MonoBehaviour
 		item.Find (partString).GetComponent<ParticleSystem> ().Emit (30);
 
 		marker.gameObject.SetActive (false);
-		cursorTransform.SetActive (false);
+		cursorObj.SetActive (false);
 	}
 
 	/// <summary>
 	/// Undoes any current disguise of the same type, then, when shift is true, applies a new one
 	/// and deselects. Type 1 parents a prop copy to the character and hides its body; type 2 stores
-	/// the original material in guard to restore later.
+	/// the original material in originalMat to restore later.
 	/// </summary>
 	void Shapeshift(bool shift, Transform propSel, int type)
 	{
@@ -322,32 +322,32 @@ public class ControlManager : MonoBehaviour
 			prop = null;
 		}
 
-		if (guard != null && type == 2) 
+		if (originalMat != null && type == 2) 
 		{
 			if (!shift) 
 			{
 				selected.Find ("Particles").GetComponent<ParticleSystem> ().Emit (20);
 			}
 			selected.Find ("Male01").
-				GetComponentInChildren<SkinnedMeshRenderer> ().material = guard;
-			guard = null;
+				GetComponentInChildren<SkinnedMeshRenderer> ().material = originalMat;
+			originalMat = null;
 		}
 
 		if (shift) 
 		{
 			source.PlayOneShot (sounds[7]);
-			GameObject newO = null;
+			GameObject newProp = null;
 			if (type == 1) 
 			{
-				newO = Instantiate (propObj, selected.position, propSel.rotation) as GameObject;
-				newO.GetComponent<SkinnedMeshRenderer> ().sharedMesh = propSel.GetComponent<SkinnedMeshRenderer> ().sharedMesh;
-				newO.transform.parent = selected;
+				newProp = Instantiate (propObj, selected.position, propSel.rotation) as GameObject;
+				newProp.GetComponent<SkinnedMeshRenderer> ().sharedMesh = propSel.GetComponent<SkinnedMeshRenderer> ().sharedMesh;
+				newProp.transform.parent = selected;
 				selected.Find ("Male01").GetComponentInChildren<SkinnedMeshRenderer> ().gameObject.SetActive (false);
 			}
 
 			if (type == 2) 
 			{
-				guard = selected.Find ("Male01").GetComponentInChildren<SkinnedMeshRenderer> ().material;
+				originalMat = selected.Find ("Male01").GetComponentInChildren<SkinnedMeshRenderer> ().material;
 				selected.Find ("Male01").
 					GetComponentInChildren<SkinnedMeshRenderer> ().material = propSel.Find ("Guard01").
 					GetComponentInChildren<SkinnedMeshRenderer> ().material;
@@ -359,7 +359,7 @@ public class ControlManager : MonoBehaviour
 			marker.gameObject.SetActive(false);
 			if (type == 1) 
 			{
-				prop = newO.transform;
+				prop = newProp.transform;
 			}
 			selected = null;
 		}
@@ -426,14 +426,14 @@ public class ControlManager : MonoBehaviour
 		}
 	}
 
-	public void Music (Text textA)
+	public void Music (Text buttonText)
 	{
 		if (GameObject.Find ("_Music") != null) 
 		{
 			bool start = true;
 			// The button text holds the state: a note symbol means music is playing, so a press
 			// stops it.
-			if (textA.text == "♫" || textA.text == "♪") 
+			if (buttonText.text == "♫" || buttonText.text == "♪") 
 			{
 				start = false;
 			}
@@ -441,12 +441,12 @@ public class ControlManager : MonoBehaviour
 			if (start)
 			{
 				GameObject.Find ("_Music").GetComponent<MusicScript> ().PlayMusic ();
-				textA.text = "♪";
+				buttonText.text = "♪";
 			} 
 			else 
 			{
 				GameObject.Find ("_Music").GetComponent<MusicScript> ().StopMusic ();
-				textA.text = "ø";
+				buttonText.text = "ø";
 			}
 		}
 	}
@@ -459,13 +459,13 @@ public class ControlManager : MonoBehaviour
 	/// <summary>
 	/// Plain average of the colours; an empty call divides by zero.
 	/// </summary>
-	private static Color CombineColors(params Color[] aColors)
+	private static Color CombineColors(params Color[] colors)
 	{
 		Color color = new Color(0f, 0f, 0f, 0f);
-		foreach (Color color2 in aColors)
+		foreach (Color c in colors)
 		{
-			color += color2;
+			color += c;
 		}
-		return color / (float)aColors.Length;
+		return color / colors.Length;
     }
 }
