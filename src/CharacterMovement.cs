@@ -58,26 +58,26 @@ public class CharacterMovement : MonoBehaviour
 			transform.rotation = Quaternion.LookRotation (newDir);
 		}
 
-		// g stays null if there is no "Male01" child, and the next line would then throw; every
-		// character needs that child.
-		Transform g = null;
+		// maleObj stays null if there is no "Male01" child, and the next line would then throw;
+		// every character needs that child.
+		Transform maleObj = null;
 		if (transform.Find ("Male01") != null) 
 		{
-			g = transform.Find("Male01");
+			maleObj = transform.Find("Male01");
 		}
 
 		// Walk playback follows real speed: at 3.5 units/s it runs at normal rate, at 1.75 at
 		// half.
-		g.GetComponent<Animation> () ["Walk"].speed = 
+		maleObj.GetComponent<Animation> () ["Walk"].speed = 
 			GetComponent<NavMeshAgent> ().velocity.magnitude/3.5f;
 
 		if (GetComponent<NavMeshAgent> ().velocity.magnitude/3.5f > 0.1f && !shooting) 
 		{
-			g.GetComponent<Animation> ().CrossFade ("Walk");
+			maleObj.GetComponent<Animation> ().CrossFade ("Walk");
 		} 
 		else if (!dead && !shooting)
 		{
-			g.GetComponent<Animation> ().CrossFade ("Idle");
+			maleObj.GetComponent<Animation> ().CrossFade ("Idle");
 		}
 
 		// Path drawing
@@ -85,14 +85,14 @@ public class CharacterMovement : MonoBehaviour
 	}
 
 	/// <summary>
-	/// With a true, this character dies: slow motion, control lost, agent off. Otherwise it aims at
-	/// item and fires after a delay.
+	/// With isShot true, this character dies: slow motion, control lost, agent off. Otherwise it
+	/// aims at item and fires after a delay.
 	/// </summary>
-	public void Shoot(bool a, Transform item)
+	public void Shoot(bool isShot, Transform item)
 	{
 		ControlManager cm = GameObject.Find("Main Camera").GetComponent<ControlManager>();
 
-		if (a) 
+		if (isShot) 
 		{
 			Time.timeScale = 0.3f;
 			cm.source.pitch = Time.timeScale;
