@@ -97,15 +97,15 @@ public class SetEnabled : MonoBehaviour
         }
     }
 
-    IEnumerator DoAction(int index, bool bl, int a)
+    IEnumerator DoAction(int index, bool active, int soundIndex)
     {
         // Set before the delay so another entry during the wait cannot start a second action.
         set = true;
 
         if (sounds.Length > 0)
         {
-            // a picks the sound; all callers pass 0.
-            cm.source.PlayOneShot(sounds[a]);
+            // soundIndex picks the sound; all callers pass 0.
+            cm.source.PlayOneShot(sounds[soundIndex]);
         }
 
         yield return new WaitForSeconds(delay);
@@ -114,12 +114,12 @@ public class SetEnabled : MonoBehaviour
         {
             foreach (GameObject obj in objs)
             {
-                obj.SetActive(bl);
+                obj.SetActive(active);
             }
         }
         else
         {
-            objs[index].SetActive(bl);
+            objs[index].SetActive(active);
         }
     }
 
@@ -135,23 +135,23 @@ public class SetEnabled : MonoBehaviour
             // Needs at least one sound assigned whenever messages are used.
             cm.source.PlayOneShot(sounds[0]);
 
-            GameObject.Find(canvasPath + "0_Dialouge").gameObject.SetActive(false);
-            GameObject.Find(canvasPath + "1_Dialouge").gameObject.SetActive(false);
-            GameObject.Find(canvasPath + "2_Dialouge").gameObject.SetActive(false);
+            GameObject.Find(canvasPath + "0_Dialouge").SetActive(false);
+            GameObject.Find(canvasPath + "1_Dialouge").SetActive(false);
+            GameObject.Find(canvasPath + "2_Dialouge").SetActive(false);
 
             // Each message's first character selects the dialogue box, so it must be 0, 1 or 2;
             // the rest is the shown text.
-            string msgLetter = msgs[i].Substring(0, 1) + "_Dialouge";
+            string boxName = msgs[i].Substring(0, 1) + "_Dialouge";
 
-            Text stringObj = GameObject.Find(canvasPath + msgLetter).GetComponent<Text>();
-            stringObj.text = msgs[i].Substring(1, msgs[i].Length - 1);
-            stringObj.gameObject.SetActive(true);
+            Text boxText = GameObject.Find(canvasPath + boxName).GetComponent<Text>();
+            boxText.text = msgs[i].Substring(1, msgs[i].Length - 1);
+            boxText.gameObject.SetActive(true);
         }
 
         // The last line stays up for twice the normal interval before all boxes hide.
         yield return new WaitForSeconds(sec * 2);
-        GameObject.Find(canvasPath + "0_Dialouge").gameObject.SetActive(false);
-        GameObject.Find(canvasPath + "1_Dialouge").gameObject.SetActive(false);
-        GameObject.Find(canvasPath + "2_Dialouge").gameObject.SetActive(false);
+        GameObject.Find(canvasPath + "0_Dialouge").SetActive(false);
+        GameObject.Find(canvasPath + "1_Dialouge").SetActive(false);
+        GameObject.Find(canvasPath + "2_Dialouge").SetActive(false);
     }
 }
